@@ -116,7 +116,7 @@ namespace MeltaTix
         /// <summary>
         /// Whether the speed limit is in force at the given time: DownloadLimit, and when
         /// DlTimeLimitEnabled only from DlTimeLimitFrom up to DlTimeLimitTo. A window such as
-        /// 22:00 to 06:00 passes midnight.
+        /// 22:00 to 06:00 passes midnight. A time that doesn't read keeps the limit on all day.
         /// </summary>
         internal static bool SpeedLimitActive(DateTime now)
         {
@@ -126,8 +126,8 @@ namespace MeltaTix
             if (!settings.DlTimeLimitEnabled)
                 return true;
 
-            TimeSpan from = TimeSpan.Parse(settings.DlTimeLimitFrom);
-            TimeSpan to = TimeSpan.Parse(settings.DlTimeLimitTo);
+            if (!TimeSpan.TryParse(settings.DlTimeLimitFrom, out TimeSpan from) || !TimeSpan.TryParse(settings.DlTimeLimitTo, out TimeSpan to))
+                return true;
             TimeSpan time = now.TimeOfDay;
             return from <= to ? time >= from && time < to : time >= from || time < to;
         }

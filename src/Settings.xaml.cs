@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -51,18 +52,22 @@ namespace MeltaTix
             {
                 FileStream subFolder = null;
                 bool access = false;
+                // The probe takes a fresh random name, and FileMode.CreateNew never overwrites, so
+                // no file already in the folder is touched.
+                string probe = fbd.SelectedPath + @"\" + Path.GetRandomFileName();
                 try
                 {
-                    // FileShare.None with FileMode.Create overwrites any existing test.text. If
-                    // creation throws for any reason, the choice is dropped without a message.
-                    subFolder = new FileStream(fbd.SelectedPath + @"\test.text", FileMode.Create, FileAccess.ReadWrite, FileShare.None);
+                    // If creation throws for any reason, the choice is dropped with a message.
+                    subFolder = new FileStream(probe, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
                 }
 
-                catch (Exception)
+                catch (Exception ex)
                 {
                     // Here "access" is set when the probe fails, so !access below means the folder
                     // is writable.
                     access = true;
+                    ExceptionMethods.ErrorReport(ex);
+                    System.Windows.Forms.MessageBox.Show("Selected location can't be written to. Please choose different location.");
                 }
 
                 if (!access)
@@ -80,7 +85,7 @@ namespace MeltaTix
                     {
                         try
                         {
-                            File.Delete(fbd.SelectedPath + @"\test.text");
+                            File.Delete(probe);
                         }
                         catch (IOException)
                         {
@@ -104,19 +109,20 @@ namespace MeltaTix
 
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
-            Microsoft.Win32.RegistryKey key =
+            using Microsoft.Win32.RegistryKey key =
                                Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\BRADEMEX.com");
             MeltaTix.Properties.Settings.Default.DownloadLimit = DownloadLimitCheck.IsChecked.Value;
             // The settings are written to Settings.Default before Close, so the serialization
-            // below sees the new values.
-            MeltaTix.Properties.Settings.Default.MaxSpeed = Convert.ToInt32(DownloadLimitValue.Text);
+            // below sees the new values. An empty or too large speed keeps the previous MaxSpeed.
+            if (int.TryParse(DownloadLimitValue.Text, out int maxSpeed))
+                MeltaTix.Properties.Settings.Default.MaxSpeed = maxSpeed;
             MeltaTix.Properties.Settings.Default.DlTimeLimitEnabled = DownloadLimitTimeCheck.IsChecked.Value;
             MeltaTix.Properties.Settings.Default.DlTimeLimitFrom = DownloadLimitTimeFrom.Text;
             MeltaTix.Properties.Settings.Default.DlTimeLimitTo = DownloadLimitTimeTo.Text;
             MeltaTix.Properties.Settings.Default.Threads = Convert.ToInt32(ThreadsSlider.Value);
             MeltaTix.Properties.Settings.Default.AutomaticInstallerLaunch = StartInstCheck.IsChecked.Value;
 
-            Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey
+            using Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey
                    ("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
 
             MeltaTix.Properties.Settings.Default.AutomaticAppStart = StartWinCheck.IsChecked.Value;
@@ -155,7 +161,18 @@ namespace MeltaTix
             var assembly = Assembly.GetExecutingAssembly();
             AssemblyName aName = assembly.GetName();
             System.Version ver = aName.Version;
-            string url = ConnectionManager.MakeRequest(AppWindow.ApiStable + ver.ToString().Remove(ver.ToString().Length - 2), "GET", null);
+            string url;
+            try
+            {
+                url = ConnectionManager.MakeRequest(AppWindow.ApiStable + ver.ToString().Remove(ver.ToString().Length - 2), "GET", null);
+            }
+            catch (WebException ex)
+            {
+                // With no connection to the service the reply has no status, so the Error case
+                // below shows.
+                ExceptionMethods.ErrorReport(ex);
+                url = "{}";
+            }
             AppStatus results = null;
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             results = serializer.Deserialize<AppStatus>(url);
@@ -228,23 +245,24 @@ namespace MeltaTix
             if (int.TryParse(DownloadLimitValue.Text, out int tmp))
                 MeltaTix.Properties.Settings.Default.MaxSpeed = tmp;
 
+            // An empty or too large field keeps the previous MaxSpeed, and the checks below use it.
             // The three checks run in order and a later match overrides an earlier one. For
             // example, 50 kB/s can first pick 2 threads (if MaxRate > 102400) and then 1. 500 kB/s
             // gets 2 threads only when MaxRate > 102400; otherwise the thread count stays as it
             // was.
             if (DownloadLimitCheck.IsChecked == true) // limited speed
             {
-                if (int.Parse(DownloadLimitValue.Text) * 1024 >= 1024 * 1000) // 1000 kB or more
+                if (MeltaTix.Properties.Settings.Default.MaxSpeed * 1024L >= 1024 * 1000) // 1000 kB or more
                 {
                     DownloadsManager.Instance.ChangeThreads(4);
                 }
 
-                if (int.Parse(DownloadLimitValue.Text) * 1024 < 1024 * 1000 && MeltaTix.Properties.Settings.Default.MaxRate > 100 * 1024)
+                if (MeltaTix.Properties.Settings.Default.MaxSpeed * 1024L < 1024 * 1000 && MeltaTix.Properties.Settings.Default.MaxRate > 100 * 1024)
                 {
                     DownloadsManager.Instance.ChangeThreads(2);
                 }
 
-                if (int.Parse(DownloadLimitValue.Text) * 1024 <= 100 * 1024) // up to 100 kB per second 
+                if (MeltaTix.Properties.Settings.Default.MaxSpeed * 1024L <= 100 * 1024) // up to 100 kB per second 
                 {
                     DownloadsManager.Instance.ChangeThreads(1);
                 }

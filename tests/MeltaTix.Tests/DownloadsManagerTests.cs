@@ -30,6 +30,10 @@ namespace MeltaTix.Tests
             Assert.True(DownloadsManager.SpeedLimitActive(new DateTime(2026, 1, 1, 23, 30, 0)));
             Assert.True(DownloadsManager.SpeedLimitActive(new DateTime(2026, 1, 1, 5, 59, 0)));
             Assert.False(DownloadsManager.SpeedLimitActive(new DateTime(2026, 1, 1, 12, 0, 0)));
+
+            // A time typed wrong in the settings keeps the limit on.
+            settings.DlTimeLimitFrom = "10pm";
+            Assert.True(DownloadsManager.SpeedLimitActive(new DateTime(2026, 1, 1, 12, 0, 0)));
         }
 
         [Fact]
