@@ -72,7 +72,7 @@ namespace MeltaTix
             // Step 1 of 3: gets a temporary token and secret, then chains into authorizeTempToken
             // and getToken. On success the result is that chain's JSON status. On failure here it
             // returns the raw response, which is empty if the request itself threw.
-            OAuthBase test = new OAuthBase();
+            OAuthBase oAuth = new OAuthBase();
            
             Uri uri = new Uri(Properties.Settings.Default.OauthGetTempToken);
             string oauth_token;
@@ -86,14 +86,14 @@ namespace MeltaTix
 
 
                 // No token exists yet, so only the consumer key and secret go into the signature.
-                string signature = test.GenerateSignature(
+                string signature = oAuth.GenerateSignature(
                     uri,
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     null,
                     null,
                     "POST",
-                    test.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     null, // email
                     null, // password
@@ -143,7 +143,7 @@ namespace MeltaTix
         {
             // Step 2: sends the user's credentials with the temporary token to get a verifier. Any
             // failure returns the Credentials status.
-            OAuthBase test = new OAuthBase();
+            OAuthBase oAuth = new OAuthBase();
 
 
             Uri uri = new Uri(Properties.Settings.Default.OauthAuthorizeTempToken);
@@ -157,14 +157,14 @@ namespace MeltaTix
             {
 
 
-                string signature = test.GenerateSignature(
+                string signature = oAuth.GenerateSignature(
                     uri,
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     oauth_token,
                     oauth_token_secret,
                     "POST",
-                    test.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     OAuthBase.UrlEncode(email.ToLower()), //.ToLower() for new users - make email capital bounced back with 400
                     OAuthBase.UrlEncode(password),
@@ -208,7 +208,7 @@ namespace MeltaTix
         {
             // Step 3: exchanges token and verifier for the access pair. Returns the OK status on
             // success and the raw response on failure.
-            OAuthBase test = new OAuthBase();
+            OAuthBase oAuth = new OAuthBase();
 
 
             Uri uri = new Uri(Properties.Settings.Default.OauthGetToken);
@@ -218,14 +218,14 @@ namespace MeltaTix
             string jsonString = DownloadsManager.Instance.DownloadsToJson();
             try
             {
-                string signature = test.GenerateSignature(
+                string signature = oAuth.GenerateSignature(
                     uri,
                      EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     oauth_token,
                     oauth_token_secret,
                     "POST",
-                    test.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     null,
                     null,
@@ -287,7 +287,7 @@ namespace MeltaTix
                 return "{\"status\":\"Registry\"}";//not loggedin
             }
 
-            var args = new OAuthBase();
+            var oAuth = new OAuthBase();
 
             string sType = "stable";
             // sType is a fixed segment, so the URL is the setting followed by "stable/".
@@ -300,13 +300,13 @@ namespace MeltaTix
 
             try
             {
-                signature = args.GenerateSignature(Url,
+                signature = oAuth.GenerateSignature(Url,
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     oauth_token,
                     oauth_token_secret,
                     "POST",
-                    args.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     null,
                     null,
@@ -369,7 +369,7 @@ namespace MeltaTix
             }
 
 
-            var args = new OAuthBase();
+            var oAuth = new OAuthBase();
             Uri Url = new Uri(Properties.Settings.Default.GetInstallerLink + gameTitle + "/" + fileNumber + "/crc/");
 
             string normalizedRequestParameters;
@@ -379,13 +379,13 @@ namespace MeltaTix
 
             try
             {
-                signature = args.GenerateSignature(Url,
+                signature = oAuth.GenerateSignature(Url,
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     oauth_token,
                     oauth_token_secret,
                     "POST",
-                    args.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     null,
                     null,
@@ -439,7 +439,7 @@ namespace MeltaTix
             string oauth_token;
             string oauth_token_secret;
             string response = string.Empty;
-            string responseResult = string.Empty;
+            string normalizedUrl;
             string jsonString = DownloadsManager.Instance.DownloadsToJson();
             try
             {
@@ -454,15 +454,15 @@ namespace MeltaTix
             }
 
 
-            var args = new OAuthBase();
+            var oAuth = new OAuthBase();
             
             // The setting may point at /installer/ or /extra/; both map to /file/. For example,
             // ".../installer/" with "game" and "2" becomes ".../file/game/2".
-            string temp = Properties.Settings.Default.GetInstallerLink;
-            temp = temp.Replace("/installer/", "/file/");
-            temp = temp.Replace("/extra/", "/file/");
+            string fileLink = Properties.Settings.Default.GetInstallerLink;
+            fileLink = fileLink.Replace("/installer/", "/file/");
+            fileLink = fileLink.Replace("/extra/", "/file/");
 
-            Uri Url = new Uri(temp+ gameTitle + "/" + fileNumber);
+            Uri Url = new Uri(fileLink + gameTitle + "/" + fileNumber);
 
             string normalizedRequestParameters;
             string signature;
@@ -470,30 +470,29 @@ namespace MeltaTix
 
             try
             {
-                // responseResult holds the normalized URL here, not a response.
-                signature = args.GenerateSignature(Url,
+                signature = oAuth.GenerateSignature(Url,
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     oauth_token,
                     oauth_token_secret,
                     "POST",
-                    args.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     null,
                     null,
                     null,
                     OAuthBase.UrlEncode(jsonString),
-                    out responseResult,
+                    out normalizedUrl,
                     out normalizedRequestParameters);
 
                 signatureString = "&oauth_signature=" + signature;
 
                 // The URL actually requested: the same replacements, applied after the signature
                 // was computed over Url.
-                responseResult = responseResult.Replace("/installer/", "/file/");
-                responseResult = responseResult.Replace("/extra/", "/file/");
+                normalizedUrl = normalizedUrl.Replace("/installer/", "/file/");
+                normalizedUrl = normalizedUrl.Replace("/extra/", "/file/");
 
-                response = ConnectionManager.MakeRequest(responseResult, "POST", normalizedRequestParameters + signatureString);
+                response = ConnectionManager.MakeRequest(normalizedUrl, "POST", normalizedRequestParameters + signatureString);
             }
             catch (Exception e)
             {
@@ -537,7 +536,7 @@ namespace MeltaTix
             }
 
 
-            var args = new OAuthBase();
+            var oAuth = new OAuthBase();
             Uri Url = new Uri(Properties.Settings.Default.GetGameDetails + gameTitle);
 
             string normalizedRequestParameters;
@@ -547,13 +546,13 @@ namespace MeltaTix
 
             try
             {
-                signature = args.GenerateSignature(Url,
+                signature = oAuth.GenerateSignature(Url,
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     oauth_token,
                     oauth_token_secret,
                     "POST",
-                    args.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     null,
                     null,
@@ -617,7 +616,7 @@ namespace MeltaTix
             }
 
 
-            var args = new OAuthBase();
+            var oAuth = new OAuthBase();
             Uri Url = new Uri(Properties.Settings.Default.GetExtraLink + gameTitle + "/" + fileNumber + "/");
 
             string normalizedRequestParameters;
@@ -627,13 +626,13 @@ namespace MeltaTix
 
             try
             {
-                signature = args.GenerateSignature(Url,
+                signature = oAuth.GenerateSignature(Url,
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     oauth_token,
                     oauth_token_secret,
                     "POST",
-                    args.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     null,
                     null,
@@ -687,7 +686,7 @@ namespace MeltaTix
             // Checked before new Uri so a bare "/" never reaches the Uri constructor.
             if (Properties.Settings.Default.SendLogFile == "/") return "success";
             Uri Url = new Uri(Properties.Settings.Default.SendLogFile);
-            var args = new OAuthBase();
+            var oAuth = new OAuthBase();
             try
             {
 
@@ -716,13 +715,13 @@ namespace MeltaTix
 
                 // This overload takes two extra parameters so the comment and report are covered
                 // by the signature.
-                string signature = args.GenerateSignature(Url,
+                string signature = oAuth.GenerateSignature(Url,
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerKey),
                     EncryptionMethods.DecryptStringFromBytes(AppWindow.consumerSecret),
                     oauth_token,
                     oauth_token_secret,
                     "POST",
-                    args.GenerateTimeStamp(),
+                    oAuth.GenerateTimeStamp(),
                     GenerateNonce(),
                     null,
                     null,
