@@ -38,9 +38,7 @@ namespace MeltaTix
 
                 var timeDifference = DateTime.Now - AppWindow.timeReceivedtimeStamp;
 
-                var timestamp = Convert.ToInt64(AppWindow.timeStamp + timeDifference.TotalSeconds).ToString();
-
-                return timestamp;
+                return Convert.ToInt64(AppWindow.timeStamp + timeDifference.TotalSeconds).ToString();
             }
         }
 
@@ -56,8 +54,7 @@ namespace MeltaTix
             {
                 // The upper bound is exclusive, so nonces run from 123400 to 999999998 (6 to 9
                 // digits).
-                var Nonce = random.Next(123400, 999999999).ToString();
-                return Nonce;
+                return random.Next(123400, 999999999).ToString();
             }
         }
 
@@ -282,16 +279,14 @@ namespace MeltaTix
                 oauth_token = EncryptionMethods.DecryptStringFromBytes(encryptedToken);
                 oauth_token_secret = EncryptionMethods.DecryptStringFromBytes(encryptedToken_secret);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return "{\"status\":\"Registry\"}";//not loggedin
             }
 
             var oAuth = new OAuthBase();
 
-            string sType = "stable";
-            // sType is a fixed segment, so the URL is the setting followed by "stable/".
-            Uri Url = new Uri(Properties.Settings.Default.GetUserDetails+ sType + "/");
+            Uri Url = new Uri(Properties.Settings.Default.GetUserDetails + "stable/");
 
             string normalizedRequestParameters;
             string normalizedUrl;
@@ -363,7 +358,7 @@ namespace MeltaTix
                 oauth_token = EncryptionMethods.DecryptStringFromBytes(encryptedToken);
                 oauth_token_secret = EncryptionMethods.DecryptStringFromBytes(encryptedToken_secret);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return "{\"status\":\"Registry\"}";//not loggedin
             }
@@ -448,7 +443,7 @@ namespace MeltaTix
                 oauth_token = EncryptionMethods.DecryptStringFromBytes(encryptedToken);
                 oauth_token_secret = EncryptionMethods.DecryptStringFromBytes(encryptedToken_secret);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return "{\"status\":\"Registry\"}";//not loggedin
             }
@@ -530,7 +525,7 @@ namespace MeltaTix
                 oauth_token = EncryptionMethods.DecryptStringFromBytes(encryptedToken);
                 oauth_token_secret = EncryptionMethods.DecryptStringFromBytes(encryptedToken_secret);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return "{\"status\":\"Registry\"}";//not loggedin
             }
@@ -610,7 +605,7 @@ namespace MeltaTix
                 oauth_token = EncryptionMethods.DecryptStringFromBytes(encryptedToken);
                 oauth_token_secret = EncryptionMethods.DecryptStringFromBytes(encryptedToken_secret);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return "{\"status\":\"Registry\"}";//not loggedin
             }
