@@ -12,7 +12,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 using MeltaTix.Utilities;
-using System.CodeDom.Compiler;
 
 namespace MeltaTix
 {
@@ -50,32 +49,30 @@ namespace MeltaTix
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                FileStream subFolder = null;
-                bool access = false;
+                FileStream probeStream = null;
+                bool accessDenied = false;
                 // The probe takes a fresh random name, and FileMode.CreateNew never overwrites, so
                 // no file already in the folder is touched.
                 string probe = fbd.SelectedPath + @"\" + Path.GetRandomFileName();
                 try
                 {
                     // If creation throws for any reason, the choice is dropped with a message.
-                    subFolder = new FileStream(probe, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
+                    probeStream = new FileStream(probe, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
                 }
 
                 catch (Exception ex)
                 {
-                    // Here "access" is set when the probe fails, so !access below means the folder
-                    // is writable.
-                    access = true;
+                    accessDenied = true;
                     ExceptionMethods.ErrorReport(ex);
                     System.Windows.Forms.MessageBox.Show("Selected location can't be written to. Please choose different location.");
                 }
 
-                if (!access)
+                if (!accessDenied)
                 {
-                    if (subFolder != null)
+                    if (probeStream != null)
                     {
-                        subFolder.Close();
-                        subFolder.Dispose();
+                        probeStream.Close();
+                        probeStream.Dispose();
                     }
 
                     // Retries the delete for as long as it throws IOException, e.g. while the
@@ -173,9 +170,8 @@ namespace MeltaTix
                 ExceptionMethods.ErrorReport(ex);
                 url = "{}";
             }
-            AppStatus results = null;
             JavaScriptSerializer serializer = new JavaScriptSerializer();
-            results = serializer.Deserialize<AppStatus>(url);
+            AppStatus results = serializer.Deserialize<AppStatus>(url);
             NoUpdateWindow nuw = new NoUpdateWindow();
 
             switch (results.status)
@@ -242,8 +238,8 @@ namespace MeltaTix
 
         private void DownloadLimitCheck_Click(object sender, RoutedEventArgs e)
         {
-            if (int.TryParse(DownloadLimitValue.Text, out int tmp))
-                MeltaTix.Properties.Settings.Default.MaxSpeed = tmp;
+            if (int.TryParse(DownloadLimitValue.Text, out int maxSpeed))
+                MeltaTix.Properties.Settings.Default.MaxSpeed = maxSpeed;
 
             // An empty or too large field keeps the previous MaxSpeed, and the checks below use it.
             // The three checks run in order and a later match overrides an earlier one. For
