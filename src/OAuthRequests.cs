@@ -7,7 +7,6 @@ using System.Web;
 using MeltaTix.Annotations;
 using MeltaTix.Utilities;
 using OAuth;
-using Trace = System.Diagnostics.Trace;
 
 namespace MeltaTix
 {
